@@ -30,7 +30,7 @@ namespace BackOfficeSDK
 
 		public IPromise<ServerResponse<UserServiceData>> LinkService(string linkToken)
 		{
-			var request = _overlay.whaleapIdService.Server.LinkApple(linkToken);
+			var request = _overlay.elrerioIdService.Server.LinkApple(linkToken);
 			var requestController = _overlay.CreateServerRequestController(request);
 			return requestController;
 		}
@@ -40,7 +40,7 @@ namespace BackOfficeSDK
 		/// </summary>
 		IPromise<ServerResponse<object>> ILoginServiceController.UnlinkService(string id)
 		{
-			var request = _overlay.whaleapIdService.Server.UnlinkService(id, GetServiceType());
+			var request = _overlay.elrerioIdService.Server.UnlinkService(id, GetServiceType());
 			var requestController = _overlay.CreateServerRequestController(request);
 			return requestController;
 		}

@@ -59,7 +59,7 @@ namespace BackOfficeSDK
 		{
 			if (response.token != null)
 			{
-				var request = _overlay.whaleapIdService.Server.FacebookAuth(response.token);
+				var request = _overlay.elrerioIdService.Server.FacebookAuth(response.token);
 				var requestController = _overlay.CreateServerRequestController(request);
 				requestController.Done(OnFacebookAuthRequestCompleted);
 			}
@@ -92,7 +92,7 @@ namespace BackOfficeSDK
 
 		private void GetMyUser(string token)
 		{
-			var request = _overlay.whaleapIdService.Server.GetMyUser(token);
+			var request = _overlay.elrerioIdService.Server.GetMyUser(token);
 			var requestController = _overlay.CreateServerRequestController(request);
 			requestController.Done(OnMyUserRequestCompleted);
 		}
@@ -152,7 +152,7 @@ namespace BackOfficeSDK
 			}
 			else
 			{
-				var request = _overlay.whaleapIdService.Server.AppleAuth(response.token);
+				var request = _overlay.elrerioIdService.Server.AppleAuth(response.token);
 				var requestController = _overlay.CreateServerRequestController(request);
 				requestController.Done(OnAppleAuthRequestCompleted);
 			}
@@ -183,7 +183,7 @@ namespace BackOfficeSDK
 
 		private bool IsAppleSignInSupported()
 		{
-			return _overlay.whaleapIdService.appleSignInService.IsSupported();
+			return _overlay.elrerioIdService.appleSignInService.IsSupported();
 		}
 	}
 }

@@ -64,7 +64,12 @@ namespace BackOfficeSDK
                         using (CryptoStream cryptoStream = new CryptoStream(memoryStream, decryptor, CryptoStreamMode.Read))
                         {
                             plainTextBytes = new byte[encryptedBytes.Length];
-                            decryptedByteCount = cryptoStream.Read(plainTextBytes, 0, plainTextBytes.Length);
+                            decryptedByteCount = 0;
+                            int readByteCount;
+                            while ((readByteCount = cryptoStream.Read(plainTextBytes, decryptedByteCount, plainTextBytes.Length - decryptedByteCount)) > 0)
+                            {
+                                decryptedByteCount += readByteCount;
+                            }
                         }
                     }
                 }

@@ -32,14 +32,14 @@ namespace BackOfficeSDK
 
 		IPromise<ServerResponse<UserServiceData>> ILoginServiceController.LinkService(string linkToken)
 		{
-			var request = _overlay.whaleapIdService.Server.LinkFacebook(linkToken);
+			var request = _overlay.elrerioIdService.Server.LinkFacebook(linkToken);
 			var requestController = _overlay.CreateServerRequestController(request);
 			return requestController;
 		}
 
 		IPromise<ServerResponse<object>> ILoginServiceController.UnlinkService(string id)
 		{
-			var request = _overlay.whaleapIdService.Server.UnlinkService(id, GetServiceType());
+			var request = _overlay.elrerioIdService.Server.UnlinkService(id, GetServiceType());
 			var requestController = _overlay.CreateServerRequestController(request);
 			// Only Facebook unlink tells the overlay, so the game's OnFacebookUnlinked listener
 			// can run.

@@ -21,7 +21,7 @@ namespace BackOfficeSDK
 	}
 
 	[JsonObject(MemberSerialization.OptIn)]
-	class AbData
+	public class AbData
 	{
 		[JsonProperty(PropertyName = "id")]
 		public int id;

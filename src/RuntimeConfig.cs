@@ -34,7 +34,7 @@ namespace BackOfficeSDK
 	/// <summary>
 	/// The value type holds the merged settings. A/B values take priority over the plain configs.
 	/// </summary>
-	struct RuntimeConfig
+	public struct RuntimeConfig
 	{
 		public ulong sync;
 		public AbConfig ab;

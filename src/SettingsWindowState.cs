@@ -66,7 +66,7 @@ namespace BackOfficeSDK
 
             _loginControllers.Add(new FacebookLoginServiceController(overlay));
 
-            if (_overlay.zenveToService.appleSignInService.IsSupported())
+            if (_overlay.elrerioIdService.appleSignInService.IsSupported())
             {
                 _loginControllers.Add(new AppleLoginServiceController(overlay));
             }

@@ -32,9 +32,8 @@ namespace BackOfficeSDK
         {
             _cancelButton.onClick.AddListener(CancelButtonClick);
 
-            // Only the submit button is wired here; SignOutAllDevicesButtonClickEvent is never
-            // raised by this class.
             _signOutButtons.SubmitButton.onClick.AddListener(SignOutButtonClick);
+            _signOutButtons.AllDevicesButton.onClick.AddListener(() => SignOutAllDevicesButtonClickEvent?.Invoke(_rememberAccountCheckBox.isOn));
         }
 
         public void UpdateEmail(string email)

@@ -66,7 +66,7 @@ namespace BackOfficeSDK
 
             StartLoading();
 
-            IServerRequest<LogOutResponseData> request = _overlay.zenveToService.Server.LogOut(allDevices);
+            IServerRequest<LogOutResponseData> request = _overlay.elrerioIdService.Server.LogOut(allDevices);
             IPromise<ServerResponse<LogOutResponseData>> promise = _overlay.CreateServerRequestController(request);
             promise.Done((resp) => OnSignOutRequestCompleted(rememberAccount, resp));
         }
@@ -81,15 +81,15 @@ namespace BackOfficeSDK
             }
             else if (!response.isError)
             {
-                _overlay.zenveToService.UpdateGuestAccount(response.data.id, response.data.token);
+                _overlay.elrerioIdService.UpdateGuestAccount(response.data.id, response.data.token);
 
                 if (rememberAccount && response.data != null)
                 {
-                    _overlay.zenveToService.LocalStorage.AddSavedEmail(_userResponseData.email, response.data.recoveryToken);
+                    _overlay.elrerioIdService.LocalStorage.AddSavedEmail(_userResponseData.email, response.data.recoveryToken);
                 }
                 else
                 {
-                    _overlay.zenveToService.LocalStorage.RemoveSavedEmail(_userResponseData.email);
+                    _overlay.elrerioIdService.LocalStorage.RemoveSavedEmail(_userResponseData.email);
                 }
 
                 TransitionToNotRegisteredState();

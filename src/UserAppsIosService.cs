@@ -16,6 +16,8 @@ namespace BackOfficeSDK
 
         void IUserAppsService.OpenApp(UserApplicationData app)
         {
+            // The constant holds only the scheme name, so "://" makes it an openable URL.
+            Application.OpenURL(string.Format(IOS_URL_SCHEME_FMT, app.id) + "://");
         }
     }
 }

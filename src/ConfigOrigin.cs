@@ -1,0 +1,9 @@
+namespace BackOfficeSDK
+{
+	public enum ConfigOrigin
+	{
+		Default,
+		Cached,
+		Remote
+	}
+}

@@ -1,0 +1,8 @@
+namespace BackOfficeSDK
+{
+	internal interface IAppleSignInService
+	{
+		bool IsSupported();
+		IPromise<AppleSignInResponse> Login();
+	}
+}

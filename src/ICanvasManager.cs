@@ -1,0 +1,7 @@
+namespace BackOfficeSDK
+{
+    internal interface ICanvasManager
+    {
+        IWindowManager GetCurrentWindowManager();
+    }
+}

@@ -1,0 +1,14 @@
+using System;
+
+namespace BackOfficeSDK
+{
+    internal interface ICanvasWindow : IWindow
+    {
+        event Action QuitButtonClickEvent;
+        event Action EcsapeButtonClickEvent;
+        event Action OverlayButtonClickEvent;
+
+        void UpdateOverlayButtonVisibility(bool value);
+        void UpdateBlackScreenVisibility(bool value);
+    }
+}

@@ -1,0 +1,8 @@
+namespace BackOfficeSDK
+{
+    public interface ILogger
+    {
+        void LogDebug(string message);
+        void LogError(string message);
+    }
+}

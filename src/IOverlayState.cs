@@ -1,0 +1,9 @@
+namespace BackOfficeSDK
+{
+    internal interface IOverlayState
+    {
+        void OnEnterState(OverlayController overlay);
+        void OnExitState();
+        IPromise GetExitPromise();
+    }
+}

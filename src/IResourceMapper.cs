@@ -1,0 +1,7 @@
+namespace BackOfficeSDK
+{
+    internal interface IResourceMapper
+    {
+        string GetResourcePath(string key);
+    }
+}

@@ -1,0 +1,7 @@
+namespace BackOfficeSDK
+{
+	internal interface IServerRequest<T>
+	{
+		IPromise<ServerResponse<T>> Send();
+	}
+}

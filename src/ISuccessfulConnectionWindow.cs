@@ -1,0 +1,9 @@
+using System;
+
+namespace BackOfficeSDK
+{
+    internal interface ISuccessfulConnectionWindow : IWindow
+    {
+        event Action AcceptButtonClickEvent;
+    }
+}

@@ -1,0 +1,8 @@
+namespace BackOfficeSDK
+{
+    internal interface IUserAppsService
+    {
+        bool IsAppInstalled(UserApplicationData app);
+        void OpenApp(UserApplicationData app);
+    }
+}

@@ -1,0 +1,8 @@
+namespace BackOfficeSDK
+{
+    internal enum WindowCallbackType
+    {
+        Retry,
+        Close
+    }
+}
