@@ -147,19 +147,15 @@ void RunAndPrint()
 	{
 		Console.WriteLine("(still waiting for the server)");
 	}
-	foreach (var root in EngineHost.RootObjects.Where(o => o.activeInHierarchy && o.transform.childCount > 0))
+	foreach (var o in Visible())
 	{
-		for (int i = 0; i < root.transform.childCount; i++)
+		if (o.GetComponents<MonoBehaviour>().Any(c => IsWindow(c.GetType())))
 		{
-			var window = root.transform.GetChild(i);
-			if (window.gameObject.activeSelf)
-			{
-				Console.WriteLine($"== {window.name}");
-				foreach (var o in Below(window).Skip(1))
-				{
-					PrintElement(o);
-				}
-			}
+			Console.WriteLine($"== {o.name}");
+		}
+		else
+		{
+			PrintElement(o);
 		}
 	}
 	if (RemoteConfigs.IsInitialized)
@@ -168,7 +164,7 @@ void RunAndPrint()
 		Console.WriteLine($"configs ({config.origin}, sync {config.sync}, A/B group {config.ab?.GetGroupId().ToString() ?? "none"}):");
 		foreach (var pair in config.configs ?? new())
 		{
-			Console.WriteLine($"  {pair.Key} = {config.ParseConfig<object>(pair.Key)}");
+			Console.WriteLine($"  {pair.Key} = {config.ParseConfig<Newtonsoft.Json.Linq.JToken>(pair.Key)?.ToString(Newtonsoft.Json.Formatting.None)}");
 		}
 	}
 	var account = DorberoId.CurrentAccount;
@@ -203,8 +199,14 @@ void PrintElement(GameObject o)
 	{
 		Console.WriteLine($"  {text.text}");
 	}
-	else if (o.GetComponent<Animator>() is Animator animator && animator.GetBool("Visible"))
+	else if (o.GetComponent<Animator>() is Animator animator && (animator.GetBool("Visible") || animator.GetBool("Loading")))
 	{
-		Console.WriteLine($"  (loading: {o.transform.parent?.name})");
+		// A loader view shows through its animated element's animator, an account row through its own.
+		Console.WriteLine($"  (loading: {(animator.GetBool("Visible") ? o.transform.parent.parent : o.transform.parent).name})");
 	}
+}
+
+bool IsWindow(Type type)
+{
+	return type != null && (type.FullName == "BackOfficeSDK.Window" || IsWindow(type.BaseType));
 }
