@@ -138,8 +138,6 @@ namespace BackOfficeSDK
             {
                 _userResponseData.links.RemoveAll(x => x == service);
                 _window.RemoveService(service);
-                
-                _overlay.OnFacebookUnlinked();
             }
         }
 
