@@ -169,43 +169,6 @@ namespace UnityEngine
 			}
 		}
 
-		internal static void Destroy(Object obj)
-		{
-			if (obj is null || obj.m_Destroyed)
-			{
-				return;
-			}
-			if (obj is Transform)
-			{
-				Debug.LogError("Destroying the transform component is not permitted; destroy the game object instead.");
-				return;
-			}
-			if (obj is GameObject go)
-			{
-				go.m_Destroying = true;
-				RefreshTree(go);
-				go.m_Transform.Detach();
-				MarkDestroyed(go);
-				return;
-			}
-			if (obj is Component component)
-			{
-				component.m_Destroyed = true;
-				if (component.m_EnabledState)
-				{
-					component.m_EnabledState = false;
-					Call(component, LifeCycleOf(component.GetType()).OnDisable);
-				}
-				if (component is MonoBehaviour behaviour)
-				{
-					behaviour.StopAllCoroutines();
-				}
-				component.m_GameObject?.m_Components.Remove(component);
-				return;
-			}
-			obj.m_Destroyed = true;
-		}
-
 		// Brings the life-cycle state of every component below go in line with activeInHierarchy.
 		// Callbacks may change the hierarchy again; each component is checked when it is reached.
 		internal static void RefreshTree(GameObject go)

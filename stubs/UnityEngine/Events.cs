@@ -31,11 +31,6 @@ namespace UnityEngine.Events
 
 		internal abstract Type[] ArgumentTypes { get; }
 
-		public void RemoveAllListeners()
-		{
-			m_Listeners.Clear();
-		}
-
 		internal void InvokePersistent(object[] arguments)
 		{
 			foreach (var call in m_PersistentCalls.ToArray())
@@ -54,11 +49,6 @@ namespace UnityEngine.Events
 				}
 			}
 		}
-
-		internal void RemoveDelegate(Delegate listener)
-		{
-			m_Listeners.RemoveAll(l => l.Equals(listener));
-		}
 	}
 
 	[Serializable]
@@ -72,11 +62,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction call)
 		{
 			m_Listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction call)
-		{
-			RemoveDelegate(call);
 		}
 
 		public void Invoke()
@@ -100,11 +85,6 @@ namespace UnityEngine.Events
 		public void AddListener(UnityAction<T0> call)
 		{
 			m_Listeners.Add(call);
-		}
-
-		public void RemoveListener(UnityAction<T0> call)
-		{
-			RemoveDelegate(call);
 		}
 
 		public void Invoke(T0 arg0)

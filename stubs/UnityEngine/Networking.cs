@@ -36,11 +36,6 @@ namespace UnityEngine.Networking
 			m_Method = method;
 		}
 
-		public static UnityWebRequest Get(string url)
-		{
-			return new UnityWebRequest(url, kHttpVerbGET) { downloadHandler = new DownloadHandlerBuffer() };
-		}
-
 		public string url { get; set; }
 
 		public UploadHandler uploadHandler { get; set; }

@@ -31,11 +31,6 @@ namespace UnityEngine
 		{
 		}
 
-		public static void Destroy(Object obj)
-		{
-			EngineHost.Destroy(obj);
-		}
-
 		public static bool operator ==(Object x, Object y)
 		{
 			bool xNull = x is null || x.m_Destroyed;
@@ -84,7 +79,6 @@ namespace UnityEngine
 		internal bool m_ActiveSelf = true;
 		// Prefab templates live outside the scene: never active, never awoken.
 		internal bool m_Template;
-		internal bool m_Destroying;
 
 		public GameObject(string name) : this(name, false)
 		{
@@ -116,26 +110,12 @@ namespace UnityEngine
 		{
 			get
 			{
-				if (m_Destroyed || m_Destroying || !m_ActiveSelf || m_Template)
+				if (m_Destroyed || !m_ActiveSelf || m_Template)
 				{
 					return false;
 				}
 				var parent = m_Transform.m_Parent;
 				return parent is null || parent.gameObject.activeInHierarchy;
-			}
-		}
-
-		// Like activeInHierarchy, but inside a template it follows the template's own flags.
-		internal bool activeForSearch
-		{
-			get
-			{
-				if (!m_Template)
-				{
-					return activeInHierarchy;
-				}
-				var parent = m_Transform.m_Parent;
-				return m_ActiveSelf && (parent is null || parent.gameObject.activeForSearch);
 			}
 		}
 
@@ -219,27 +199,6 @@ namespace UnityEngine
 			}
 			return found.ToArray();
 		}
-
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			if (includeInactive || activeForSearch)
-			{
-				var found = GetComponent<T>();
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			foreach (var child in m_Transform.m_Children)
-			{
-				var found = child.gameObject.GetComponentInChildren<T>(includeInactive);
-				if (found != null)
-				{
-					return found;
-				}
-			}
-			return default;
-		}
 	}
 
 	public class Component : Object
@@ -277,11 +236,6 @@ namespace UnityEngine
 		public T GetComponent<T>()
 		{
 			return m_GameObject.GetComponent<T>();
-		}
-
-		public T GetComponentInChildren<T>(bool includeInactive = false)
-		{
-			return m_GameObject.GetComponentInChildren<T>(includeInactive);
 		}
 	}
 
@@ -445,11 +399,6 @@ namespace UnityEngine
 			}
 			siblings.Remove(this);
 			siblings.Add(this);
-		}
-
-		public int GetSiblingIndex()
-		{
-			return m_Parent is null ? EngineHost.s_Roots.IndexOf(gameObject) : m_Parent.m_Children.IndexOf(this);
 		}
 	}
 

@@ -127,25 +127,9 @@ namespace UnityEngine
 			return Values()[key] is JValue value && value.Type == JTokenType.String ? (string)value : defaultValue;
 		}
 
-		public static string GetString(string key)
-		{
-			return GetString(key, "");
-		}
-
 		public static void SetString(string key, string value)
 		{
 			Values()[key] = value ?? "";
-			Save();
-		}
-
-		public static int GetInt(string key, int defaultValue)
-		{
-			return Values()[key] is JValue value && value.Type == JTokenType.Integer ? (int)value : defaultValue;
-		}
-
-		public static void SetInt(string key, int value)
-		{
-			Values()[key] = value;
 			Save();
 		}
 
@@ -191,11 +175,6 @@ namespace UnityEngine
 	public static class Debug
 	{
 		public static void Log(object message)
-		{
-			Console.WriteLine(message);
-		}
-
-		public static void LogWarning(object message)
 		{
 			Console.WriteLine(message);
 		}
