@@ -85,26 +85,22 @@ void FetchConfigs(IEnumerable<string> pairs)
 
 void Click(string name)
 {
-	var target = Visible().FirstOrDefault(o => o.name == name && (o.GetComponent<Button>() != null || o.GetComponent<Toggle>() != null));
+	var target = Visible().Select(o => o.name == name ? o.GetComponent<Selectable>() : null).FirstOrDefault(s => s is Button || s is Toggle);
 	if (target == null)
 	{
 		Console.WriteLine($"no visible button or toggle '{name}'");
 	}
-	else if (target.GetComponent<Button>() is Button button)
+	else if (!target.interactable)
 	{
-		if (button.interactable)
-		{
-			button.onClick.Invoke();
-		}
-		else
-		{
-			Console.WriteLine($"'{name}' is not interactable");
-		}
+		Console.WriteLine($"'{name}' is not interactable");
+	}
+	else if (target is Toggle toggle)
+	{
+		toggle.isOn = !toggle.isOn;
 	}
 	else
 	{
-		var toggle = target.GetComponent<Toggle>();
-		toggle.isOn = !toggle.isOn;
+		((Button)target).onClick.Invoke();
 	}
 }
 
