@@ -316,93 +316,55 @@ namespace UnityEngine
 
 	public sealed class Coroutine : YieldInstruction
 	{
-		private enum Wait { NextFrame, EndOfFrame, Until }
-
 		private readonly MonoBehaviour m_Owner;
-		private readonly Stack<IEnumerator> m_Stack = new Stack<IEnumerator>();
-		private Wait m_Wait;
+		private readonly IEnumerator m_Routine;
+		private bool m_AtEndOfFrame;
 		private int m_ResumeFrame;
-		private Func<bool> m_Until;
-		internal bool m_Finished;
+		private bool m_Finished;
 
 		internal Coroutine(MonoBehaviour owner, IEnumerator routine)
 		{
 			m_Owner = owner;
-			m_Stack.Push(routine);
+			m_Routine = routine;
 		}
 
 		internal bool IsDueNow()
 		{
-			if (m_Finished)
-			{
-				return false;
-			}
-			return m_Wait == Wait.NextFrame ? m_ResumeFrame <= EngineHost.s_FrameCount : m_Wait == Wait.Until && m_Until();
+			return !m_Finished && !m_AtEndOfFrame && m_ResumeFrame <= EngineHost.s_FrameCount;
 		}
 
 		internal bool IsDueAtEndOfFrame()
 		{
-			return !m_Finished && m_Wait == Wait.EndOfFrame && m_ResumeFrame <= EngineHost.s_FrameCount;
+			return !m_Finished && m_AtEndOfFrame && m_ResumeFrame <= EngineHost.s_FrameCount;
 		}
 
+		// Runs to the next yield: null resumes next frame, WaitForEndOfFrame at the end of this one.
 		internal void Step()
 		{
-			while (!m_Finished)
+			bool moved;
+			try
 			{
-				var routine = m_Stack.Peek();
-				bool moved;
-				try
-				{
-					moved = routine.MoveNext();
-				}
-				catch (Exception e)
-				{
-					EngineHost.LogException(e);
-					Stop();
-					return;
-				}
-				if (m_Finished)
-				{
-					return;
-				}
-				if (!moved)
-				{
-					m_Stack.Pop();
-					if (m_Stack.Count == 0)
-					{
-						Stop();
-						return;
-					}
-					continue;
-				}
-				var current = routine.Current;
-				if (current is IEnumerator nested)
-				{
-					m_Stack.Push(nested);
-					continue;
-				}
-				if (current is WaitForEndOfFrame)
-				{
-					m_Wait = Wait.EndOfFrame;
-					m_ResumeFrame = EngineHost.s_InFrame && !EngineHost.s_InEndOfFrame ? EngineHost.s_FrameCount : EngineHost.s_FrameCount + 1;
-				}
-				else if (current is AsyncOperation operation)
-				{
-					m_Wait = Wait.Until;
-					m_Until = () => operation.isDone;
-				}
-				else if (current is Coroutine other)
-				{
-					m_Wait = Wait.Until;
-					m_Until = () => other.m_Finished;
-				}
-				else
-				{
-					m_Wait = Wait.NextFrame;
-					m_ResumeFrame = EngineHost.s_FrameCount + 1;
-				}
+				moved = m_Routine.MoveNext();
+			}
+			catch (Exception e)
+			{
+				EngineHost.LogException(e);
+				Stop();
 				return;
 			}
+			if (m_Finished)
+			{
+				return;
+			}
+			if (!moved)
+			{
+				Stop();
+				return;
+			}
+			m_AtEndOfFrame = m_Routine.Current is WaitForEndOfFrame;
+			m_ResumeFrame = m_AtEndOfFrame && EngineHost.s_InFrame && !EngineHost.s_InEndOfFrame
+				? EngineHost.s_FrameCount
+				: EngineHost.s_FrameCount + 1;
 		}
 
 		internal void Stop()
