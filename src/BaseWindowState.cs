@@ -28,6 +28,11 @@ namespace BackOfficeSDK
                 _header.BackButtonClickEvent += OnBackButtonClick;
                 _header.QuitButtonClickEvent += OnQuitButtonClick;
 
+                // Canvas events are hooked with the header, so quit and escape cannot exit the
+                // state before the header is there to unhook in OnExitState.
+                _overlay.CurrentWindowManager.Canvas.QuitButtonClickEvent += OnQuitButtonClick;
+                _overlay.CurrentWindowManager.Canvas.EcsapeButtonClickEvent += OnEscapeButtonClick;
+
                 if(IsBackButtonVisible())
                 {
                     _header.ShowBackButton();
@@ -37,11 +42,6 @@ namespace BackOfficeSDK
                     _header.HideBackButton();
                 }
             });
-
-            // Canvas events are hooked at once, before the header finishes loading, and unhooked
-            // in OnExitState.
-            _overlay.CurrentWindowManager.Canvas.QuitButtonClickEvent += OnQuitButtonClick;
-            _overlay.CurrentWindowManager.Canvas.EcsapeButtonClickEvent += OnEscapeButtonClick;
         }
 
         public override void OnExitState()

@@ -3,8 +3,7 @@ using System.Collections.Generic;
 namespace BackOfficeSDK
 {
 	/// <summary>
-	/// Extra keys sent with a fetch. The fetch adds its own keys to this map, so use a new instance
-	/// for each fetch.
+	/// Extra keys sent with a fetch. The fetch adds its own keys to a copy of this map.
 	/// </summary>
 	public class ConfigFilters
 	{

@@ -108,7 +108,7 @@ namespace BackOfficeSDK
 
             // The address is lowercased before sending and saving, so the saved request and code
             // screen use the same form.
-            email = email.ToLower();
+            email = email.ToLowerInvariant();
             IServerRequest<AuthResponseData> authRequest = _overlay.elrerioIdService.Server.Auth(email, _facebookLinkToken);
             IPromise<ServerResponse<AuthResponseData>> authRequestController = _overlay.CreateServerRequestController(authRequest);
             authRequestController.Done(resp => OnSubmitEmailCompleted(email, resp));

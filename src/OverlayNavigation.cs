@@ -28,7 +28,7 @@ namespace BackOfficeSDK
             IPromise statePromise = _state.GetExitPromise();
             _state = nextState;
 
-            statePromise.Done(() => _state.OnEnterState(_overlay));
+            statePromise.Done(() => _state?.OnEnterState(_overlay));
         }
 
         public void Stop()

@@ -161,15 +161,11 @@ namespace BackOfficeSDK
 			SetAbConfigRuntime(abConfig);
 		}
 
-		/// <summary>
-		/// The filter map is changed in place, so passing the same ConfigFilters twice makes
-		/// Dictionary.Add throw on the duplicate "#" key.
-		/// </summary>
 		private void FetchRemoteConfigs(ConfigFilters filterParams)
 		{
 			var url = DorberoSettings.Instance.IsProduction ? "https://ab-config.dorbero.com/" : "https://ab-config-test.dorbero.com/";
 
-			var requestData = filterParams.map;
+			var requestData = new Dictionary<string, object>(filterParams.map);
 			requestData.Add("#", DorberoSettings.Instance.ApplicationId);
 			// Sends the last sync value so the server can answer with only the configs that
 			// changed since then.

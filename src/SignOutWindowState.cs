@@ -81,7 +81,10 @@ namespace BackOfficeSDK
             }
             else if (!response.isError)
             {
-                _overlay.elrerioIdService.UpdateGuestAccount(response.data.id, response.data.token);
+                if (response.data != null)
+                {
+                    _overlay.elrerioIdService.UpdateGuestAccount(response.data.id, response.data.token);
+                }
 
                 if (rememberAccount && response.data != null)
                 {

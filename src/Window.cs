@@ -97,7 +97,7 @@ namespace BackOfficeSDK
             {
                 gameObject.SetActive(false);
 
-                _disablePromise.Resolve();
+                _disablePromise?.Resolve();
             }
         }
 

@@ -5,6 +5,8 @@ namespace BackOfficeSDK.Tests;
 public class RemoteConfigsTests : SdkTest
 {
 	readonly List<ConfigResponse> _responses = new();
+	// One instance for every fetch, as a game refetching with stored filters.
+	readonly ConfigFilters _filters = new();
 
 	void InitConfigs()
 	{
@@ -14,7 +16,7 @@ public class RemoteConfigsTests : SdkTest
 
 	ConfigResponse Fetch()
 	{
-		RemoteConfigs.Fetch(new ConfigFilters());
+		RemoteConfigs.Fetch(_filters);
 		Run();
 		Assert.True(_responses.Last().success);
 		return _responses.Last();

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Reflection;
 using UnityEngine;
 using UnityEngine.UI;
@@ -74,11 +75,21 @@ public class SignInTests : SdkTest
 		Show();
 		Assert.True(Shows("EmailOrFBConnection"));
 		Click("connectViaEmailButton");
-		SubmitEmail("Player@Example.com");
+		// A device culture with its own casing rules (Turkish "I") still sends the plain address.
+		var culture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("tr-TR");
+		try
+		{
+			SubmitEmail("Player@Example.IO");
+		}
+		finally
+		{
+			CultureInfo.CurrentCulture = culture;
+		}
 		Assert.True(Shows("CodeEntering"));
-		Assert.Contains("player@example.com", Texts());
+		Assert.Contains("player@example.io", Texts());
 
-		SubmitCode("player@example.com");
+		SubmitCode("player@example.io");
 		Assert.True(Shows("SuccessfulConnection"));
 		Assert.True(DorberoId.CurrentAccount.isRegistered);
 		Assert.Equal(guestId, DorberoId.CurrentAccount.id);
@@ -86,7 +97,7 @@ public class SignInTests : SdkTest
 		Click("acceptButton");
 		Assert.True(Shows("Main"));
 		Assert.Contains("Game One", Texts());
-		Assert.Contains("player@example.com", Texts());
+		Assert.Contains("player@example.io", Texts());
 	}
 
 	[Fact]
