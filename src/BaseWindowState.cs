@@ -31,7 +31,7 @@ namespace BackOfficeSDK
                 // Canvas events are hooked with the header, so quit and escape cannot exit the
                 // state before the header is there to unhook in OnExitState.
                 _overlay.CurrentWindowManager.Canvas.QuitButtonClickEvent += OnQuitButtonClick;
-                _overlay.CurrentWindowManager.Canvas.EcsapeButtonClickEvent += OnEscapeButtonClick;
+                _overlay.CurrentWindowManager.Canvas.EscapeButtonClickEvent += OnEscapeButtonClick;
 
                 if(IsBackButtonVisible())
                 {
@@ -50,7 +50,7 @@ namespace BackOfficeSDK
             _header.QuitButtonClickEvent -= OnQuitButtonClick;
 
             _overlay.CurrentWindowManager.Canvas.QuitButtonClickEvent -= OnQuitButtonClick;
-            _overlay.CurrentWindowManager.Canvas.EcsapeButtonClickEvent -= OnEscapeButtonClick;
+            _overlay.CurrentWindowManager.Canvas.EscapeButtonClickEvent -= OnEscapeButtonClick;
         }
 
         protected virtual bool IsBackButtonVisible()

@@ -11,7 +11,7 @@ namespace BackOfficeSDK
     internal class CanvasWindow : Window, ICanvasWindow
     {
         public event Action QuitButtonClickEvent;
-        public event Action EcsapeButtonClickEvent;
+        public event Action EscapeButtonClickEvent;
         public event Action OverlayButtonClickEvent;
 
         [SerializeField]
@@ -41,9 +41,9 @@ namespace BackOfficeSDK
 
         private void Update()
         {
-            if (Input.GetKeyDown(KeyCode.Escape) && EcsapeButtonClickEvent != null)
+            if (Input.GetKeyDown(KeyCode.Escape) && EscapeButtonClickEvent != null)
             {
-                EcsapeButtonClickEvent();
+                EscapeButtonClickEvent();
             }
         }
 

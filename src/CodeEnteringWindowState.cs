@@ -56,7 +56,7 @@ namespace BackOfficeSDK
                 return;
             }
 
-            TranistionToPreviousWindowState();
+            TransitionToPreviousWindowState();
         }
 
         private void OnSubmitCodeButtonClick(uint code)
@@ -86,7 +86,7 @@ namespace BackOfficeSDK
                 int internalErrorCode = response.internalClientError.code;
                 if (internalErrorCode == 2 || internalErrorCode == 4)
                 {
-                    TranistionToPreviousWindowState();
+                    TransitionToPreviousWindowState();
                 }
             }
             else if (!response.isError)
@@ -100,7 +100,7 @@ namespace BackOfficeSDK
             }
         }
 
-        private void TranistionToPreviousWindowState()
+        private void TransitionToPreviousWindowState()
         {
             // The Facebook link token is passed back so a pending link survives going back to
             // e-mail entry.

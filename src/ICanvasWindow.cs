@@ -5,7 +5,7 @@ namespace BackOfficeSDK
     internal interface ICanvasWindow : IWindow
     {
         event Action QuitButtonClickEvent;
-        event Action EcsapeButtonClickEvent;
+        event Action EscapeButtonClickEvent;
         event Action OverlayButtonClickEvent;
 
         void UpdateOverlayButtonVisibility(bool value);

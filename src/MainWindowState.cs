@@ -25,7 +25,7 @@ namespace BackOfficeSDK
 
                 _window.Open();
                 _window.SettingsButtonClickEvent += OnSettingsButtonClick;
-                _window.SignOutButtonClickEvent += OnSigOutButtonClick;
+                _window.SignOutButtonClickEvent += OnSignOutButtonClick;
                 _window.OpenAppButtonClickEvent += OnOpenAppButtonClick;
                 _window.InstallButtonClickEvent += OnInstallButtonClick;
 
@@ -59,7 +59,7 @@ namespace BackOfficeSDK
         public override void OnExitState()
         {
             _window.SettingsButtonClickEvent -= OnSettingsButtonClick;
-            _window.SignOutButtonClickEvent -= OnSigOutButtonClick;
+            _window.SignOutButtonClickEvent -= OnSignOutButtonClick;
             _window.OpenAppButtonClickEvent -= OnOpenAppButtonClick;
             _window.InstallButtonClickEvent -= OnInstallButtonClick;
 
@@ -74,7 +74,7 @@ namespace BackOfficeSDK
             _overlay.Transition(new SettingsWindowState(_userResponseData));
         }
 
-        private void OnSigOutButtonClick()
+        private void OnSignOutButtonClick()
         {
             _overlay.Transition(new SignOutWindowState(_userResponseData));
         }

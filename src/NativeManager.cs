@@ -16,10 +16,10 @@ namespace BackOfficeSDK
 
 		static string GET_DEVICE_ID = "getDeviceId";
 		static string GET_ADVERTISE_ID = "getAdvertiseId";
-		static string IS_APP_ISTALLED = "isAppInstalled";
+		static string IS_APP_INSTALLED = "isAppInstalled";
 		static string OPEN_INSTALLED_APP = "openInstalledApp";
 
-		private static AndroidJavaClass getBridge()
+		private static AndroidJavaClass GetBridge()
 		{
 			return new AndroidJavaClass(ANDROID_CLASS_PATH);
 
@@ -27,22 +27,22 @@ namespace BackOfficeSDK
 
 		public static string GetDeviceId()
 		{
-			return getBridge().CallStatic<string>(GET_DEVICE_ID);
+			return GetBridge().CallStatic<string>(GET_DEVICE_ID);
 		}
 
 		public static string GetAdvertiseId()
 		{
-			return getBridge().CallStatic<string>(GET_ADVERTISE_ID);
+			return GetBridge().CallStatic<string>(GET_ADVERTISE_ID);
 		}
 
 		public static bool IsAppInstalled(string packageName)
 		{
-			return getBridge().CallStatic<bool>(IS_APP_ISTALLED, packageName);
+			return GetBridge().CallStatic<bool>(IS_APP_INSTALLED, packageName);
 		}
 
 		public static void OpenInstalledApp(string packageName)
 		{
-			getBridge().CallStatic(OPEN_INSTALLED_APP, packageName);
+			GetBridge().CallStatic(OPEN_INSTALLED_APP, packageName);
 		}
 
 		public static string GetLocale()

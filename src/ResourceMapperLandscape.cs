@@ -4,11 +4,11 @@ namespace BackOfficeSDK
 {
     internal class ResourceMapperLandscape : IResourceMapper
     {
-        private readonly Dictionary<string, string> _viewPathes;
+        private readonly Dictionary<string, string> _viewPaths;
 
         public ResourceMapperLandscape()
         {
-            _viewPathes = new Dictionary<string, string>
+            _viewPaths = new Dictionary<string, string>
             {
                 {"Canvas",                  "Prefabs/UICanvas"},
                 {"Header",                  "Prefabs/Header/Window - Head"},
@@ -28,7 +28,7 @@ namespace BackOfficeSDK
 
         public string GetResourcePath(string key)
         {
-            return _viewPathes[key];
+            return _viewPaths[key];
         }
     }
 }

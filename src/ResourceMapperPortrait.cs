@@ -4,11 +4,11 @@ namespace BackOfficeSDK
 {
     internal class ResourceMapperPortrait : IResourceMapper
     {
-        private readonly Dictionary<string, string> _viewPathes;
+        private readonly Dictionary<string, string> _viewPaths;
 
         public ResourceMapperPortrait()
         {
-            _viewPathes = new Dictionary<string, string>
+            _viewPaths = new Dictionary<string, string>
             {
                 {"Canvas",                  "Prefabs/UICanvas Portrait"},
                 {"Header",                  "Prefabs/Header/Window - Head Portrait"},
@@ -28,7 +28,7 @@ namespace BackOfficeSDK
 
         public string GetResourcePath(string key)
         {
-            return _viewPathes[key];
+            return _viewPaths[key];
         }
     }
 }
