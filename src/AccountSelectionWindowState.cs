@@ -59,9 +59,9 @@ namespace BackOfficeSDK
             // The saved token for the e-mail is used to fetch that user without asking for a new
             // code.
             string emailToken = _overlay.elrerioIdService.LocalStorage.GetSavedEmailToken(email);
-            IServerRequest<UserResponseData> mMyUserRequest = _overlay.elrerioIdService.Server.GetMyUser(emailToken);
-            IPromise<ServerResponse<UserResponseData>> mMyUserRequestController = _overlay.CreateServerRequestController(mMyUserRequest);
-            mMyUserRequestController.Done(resp => OnMyUserRequestCompleted(email, resp));
+            IServerRequest<UserResponseData> myUserRequest = _overlay.elrerioIdService.Server.GetMyUser(emailToken);
+            IPromise<ServerResponse<UserResponseData>> myUserRequestController = _overlay.CreateServerRequestController(myUserRequest);
+            myUserRequestController.Done(resp => OnMyUserRequestCompleted(email, resp));
         }
 
         private void OnRemoveAccountButtonClick(string email)

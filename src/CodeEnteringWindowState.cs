@@ -79,12 +79,12 @@ namespace BackOfficeSDK
             IsBusy = false;
             _window.FinishCodeSubmitLoading();
 
-            // Internal client error codes 2 and 4 send the player back to e-mail entry; other
-            // internal errors leave this window open.
+            // An expired request or code sends the player back to e-mail entry; other internal
+            // errors leave this window open.
             if (response.internalClientError != null)
             {
                 int internalErrorCode = response.internalClientError.code;
-                if (internalErrorCode == 2 || internalErrorCode == 4)
+                if (internalErrorCode == DorberoIdConstants.ERROR_REQUEST_EXPIRED || internalErrorCode == DorberoIdConstants.ERROR_CODE_EXPIRED)
                 {
                     TransitionToPreviousWindowState();
                 }

@@ -47,14 +47,14 @@ namespace BackOfficeSDK
 
         private void MoveNextStateRegistered()
         {
-            string email = _overlay.elrerioIdService.Account.token;
-            IServerRequest<UserResponseData> request = _overlay.elrerioIdService.Server.GetMyUser(email);
+            string token = _overlay.elrerioIdService.Account.token;
+            IServerRequest<UserResponseData> request = _overlay.elrerioIdService.Server.GetMyUser(token);
 
             // The request starts only after the open animation ends.
             _loadingScreen.GetOpenAnimationPromise().Done(() =>
             {
-                IPromise<ServerResponse<UserResponseData>> mMyUserRequestController = _overlay.CreateServerRequestController(request);
-                mMyUserRequestController.Done(OnMyUserRequestCompleted);
+                IPromise<ServerResponse<UserResponseData>> myUserRequestController = _overlay.CreateServerRequestController(request);
+                myUserRequestController.Done(OnMyUserRequestCompleted);
             });
         }
 
