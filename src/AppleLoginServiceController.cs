@@ -31,8 +31,7 @@ namespace BackOfficeSDK
 		public IPromise<ServerResponse<UserServiceData>> LinkService(string linkToken)
 		{
 			var request = _overlay.elrerioIdService.Server.LinkApple(linkToken);
-			var requestController = _overlay.CreateServerRequestController(request);
-			return requestController;
+			return _overlay.CreateServerRequestController(request);
 		}
 
 		/// <summary>
@@ -41,8 +40,7 @@ namespace BackOfficeSDK
 		IPromise<ServerResponse<object>> ILoginServiceController.UnlinkService(string id)
 		{
 			var request = _overlay.elrerioIdService.Server.UnlinkService(id, GetServiceType());
-			var requestController = _overlay.CreateServerRequestController(request);
-			return requestController;
+			return _overlay.CreateServerRequestController(request);
 		}
 	}
 }

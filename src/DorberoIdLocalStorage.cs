@@ -43,9 +43,7 @@ namespace BackOfficeSDK
         {
             if (_localData.account != null)
             {
-                var account = Account.CreateCachedAccount(_localData.account.id, _localData.account.token, _localData.account.isRegistered);
-
-                return account;
+                return Account.CreateCachedAccount(_localData.account.id, _localData.account.token, _localData.account.isRegistered);
             }
 
             return null;
@@ -189,8 +187,7 @@ namespace BackOfficeSDK
             {
                 try
                 {
-                    var value = JsonConvert.DeserializeObject<T>(valueJsonString);
-                    return value;
+                    return JsonConvert.DeserializeObject<T>(valueJsonString);
                 }
                 catch
                 {

@@ -26,8 +26,7 @@ namespace BackOfficeSDK
         {
             var go = new GameObject("DorberoId");
             DontDestroyOnLoad(go);
-            var component = go.AddComponent<DorberoIdUnityComponent>();
-            return component;
+            return go.AddComponent<DorberoIdUnityComponent>();
         }
     }
 }

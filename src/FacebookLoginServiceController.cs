@@ -33,8 +33,7 @@ namespace BackOfficeSDK
 		IPromise<ServerResponse<UserServiceData>> ILoginServiceController.LinkService(string linkToken)
 		{
 			var request = _overlay.elrerioIdService.Server.LinkFacebook(linkToken);
-			var requestController = _overlay.CreateServerRequestController(request);
-			return requestController;
+			return _overlay.CreateServerRequestController(request);
 		}
 
 		IPromise<ServerResponse<object>> ILoginServiceController.UnlinkService(string id)

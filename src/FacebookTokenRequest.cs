@@ -4,20 +4,17 @@ namespace BackOfficeSDK
     {
         public void SendToken(string token)
         {
-            var response = FacebookTokenResponse.CreateSuccessfulResponse(token);
-            Resolve(response);
+            Resolve(FacebookTokenResponse.CreateSuccessfulResponse(token));
         }
 
         public void SendCancelled()
         {
-            var response = FacebookTokenResponse.CreateCancelledResponse();
-            Resolve(response);
+            Resolve(FacebookTokenResponse.CreateCancelledResponse());
         }
 
         public void SendError()
         {
-            var response = FacebookTokenResponse.CreateErrorResponse();
-            Resolve(response);
+            Resolve(FacebookTokenResponse.CreateErrorResponse());
         }
     }
 

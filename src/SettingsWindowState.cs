@@ -37,7 +37,7 @@ namespace BackOfficeSDK
                 var app = _userResponseData.applications.FirstOrDefault((a) => a.id == _userResponseData.applicationId);
                 _window.UpdateMyApp(app);
                 
-                _window.UpdateServices(_userResponseData.links, _loginControllers.Select((x => x.GetServiceType())).ToList());
+                _window.UpdateServices(_userResponseData.links, _loginControllers.Select(x => x.GetServiceType()).ToList());
             }
         }
 
